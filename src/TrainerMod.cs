@@ -7,7 +7,7 @@ using Il2CppNivalis.CraftingSystem;
 using Il2CppNivalis.InventorySystem;
 using MelonLoader;
 using UnityEngine;
-using Lang = NivalisTrainer.Localization.Localization;
+using Lang = NivalisTrainer.Lang;
 
 namespace NivalisTrainer;
 
