@@ -31,8 +31,3 @@ internal sealed class RecipeIcon
         Resolved = true;
     }
 }
-
-internal sealed class Dropdown
-{
-    internal bool Open;
-}

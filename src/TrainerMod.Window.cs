@@ -17,6 +17,11 @@ internal enum Page { Main, Recipes, Relationships }
 /// <summary>The text field that has the keyboard.</summary>
 internal enum NumberField { None, Search }
 
+internal sealed class Dropdown
+{
+    internal bool Open;
+}
+
 // The start, the window, its main page and the draw helpers every page uses.
 public sealed partial class TrainerMod
 {

@@ -134,7 +134,7 @@ public sealed class GUIStyle
 
 public sealed class GUISkin
 {
-    public GUIStyle label { get; } = new() { fontSize = 13 };
+    public GUIStyle label { get; } = new();
 }
 
 public static class GUI
