@@ -7,7 +7,7 @@ internal sealed class KeySettings
 {
     private readonly MelonPreferences_Category category;
 
-    internal KeySettings(string id, string name, string section)
+    internal KeySettings(string id, string name)
     {
         category = MelonPreferences.CreateCategory(id, name);
     }

@@ -62,7 +62,7 @@ public sealed partial class TrainerMod
 
     public override void OnInitializeMelon()
     {
-        settings = new KeySettings("NivalisTrainer", "Nivalis Trainer", "Keys");
+        settings = new KeySettings("NivalisTrainer", "Nivalis Trainer");
         KeySetting toggleSetting = settings.Entry("ToggleKey", "F8", "Key that shows or hides the trainer window");
         languageSetting = settings.Entry("Language", "", "Language code (en, ru, ...); empty follows the system");
         if (!Enum.TryParse(toggleSetting.Value, true, out toggleKey))
