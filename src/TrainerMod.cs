@@ -7,7 +7,6 @@ using Il2CppNivalis.CraftingSystem;
 using Il2CppNivalis.InventorySystem;
 using MelonLoader;
 using UnityEngine;
-using Lang = NivalisTrainer.Lang;
 
 namespace NivalisTrainer;
 
@@ -198,7 +197,7 @@ public sealed partial class TrainerMod : MelonMod
     private static MealDatabase GetMealDatabase()
     {
         MealDatabase meals = MealDatabase.Instance;
-        return meals != null && meals != null ? meals : null;
+        return meals != null ? meals : null;
     }
 
     private void RefreshRecipeKnown(MealDatabase meals)
