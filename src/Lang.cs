@@ -47,7 +47,7 @@ internal static class Lang
     /// </summary>
     internal static void Set(int index)
     {
-        var value = index > 0 && index < All.Length ? index : 0;
+        var value = index > 0 && index < All.Length ? index : English;
         if (value == Current) return;
         Current = value;
         Version++;
@@ -77,7 +77,7 @@ internal static class Lang
             case 0x22: return 2;
             // Only sublanguages 0x02 and 0x04 map to Chinese. Any other sublanguage of this
             // primary gets English.
-            case 0x04: return sub is 0x02 or 0x04 ? 3 : 0;
+            case 0x04: return sub is 0x02 or 0x04 ? 3 : English;
             case 0x12: return 4;
             case 0x0C: return 5;
             case 0x07: return 6;
@@ -85,7 +85,7 @@ internal static class Lang
             case 0x1F: return 8;
             case 0x15: return 9;
             case 0x16: return 10;
-            default: return 0;
+            default: return English;
         }
     }
 

@@ -106,8 +106,8 @@ public sealed partial class TrainerMod : MelonMod
 
     private static void DrawFitted(Rect rect, string text, GUIContent content, GUIStyle style)
     {
-        // When Lang.Current is 0, or the text is empty, the text is drawn without fitting.
-        if (Lang.Current == 0 || string.IsNullOrEmpty(text))
+        // When the language is English, or the text is empty, the text is drawn without fitting.
+        if (Lang.Current == Lang.English || string.IsNullOrEmpty(text))
         {
             GUI.Label(rect, content, style);
             return;
@@ -442,7 +442,7 @@ public sealed partial class TrainerMod : MelonMod
         EnsureSpawnerStyles();
         EnsureRecipeStyles();
         EnsureRecipeTypes();
-        float w = 560f;
+        float w = Width;
         bool loaded = panelPlayer is not null;
 
         // The open dropdown's click is handled before any row or button is drawn, so ev.Use()
